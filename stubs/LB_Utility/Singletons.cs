@@ -56,7 +56,7 @@ namespace LB_Utility.Unity
     {
         public delegate void InitializationCallback();
 
-        [SerializeField] private List<MonoBehaviour> m_liInitializables;
+        [SerializeField] private List<MonoBehaviour> m_liInitializables = new List<MonoBehaviour>();
 
         private void Awake()
         {

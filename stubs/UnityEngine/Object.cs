@@ -191,6 +191,11 @@ namespace UnityEngine
             return m_liComponents.OfType<T>().FirstOrDefault();
         }
 
+        public T[] GetComponentsInChildren<T>()
+        {
+            return m_liComponents.OfType<T>().Concat(transform.m_liChildren.SelectMany(t => t.gameObject.GetComponentsInChildren<T>())).ToArray();
+        }
+
         internal static GameObject CloneHierarchy(GameObject _original, Dictionary<Object, Object> _dictClones)
         {
             GameObject goClone = new GameObject(_original.name) { m_bActiveSelf = false };
@@ -252,6 +257,11 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_gameObject.GetComponent<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return m_gameObject.GetComponentsInChildren<T>();
         }
 
         internal virtual void Refresh()
