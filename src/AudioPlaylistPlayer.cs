@@ -28,6 +28,7 @@ namespace ELLEDEX.Audio
         private IEnumerator     m_coroFadeOut                   = null;
         private IEnumerator     m_coroFadeIn                    = null;
         private bool m_bStopping = false;
+        private bool m_bWaitingForFadeInDelay = false;
 
         [SerializeField] private AnimationCurve m_fadeCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
 
@@ -68,8 +69,8 @@ namespace ELLEDEX.Audio
 
                 // The next clip starts once the remaining time fits inside the crossfade, e.g. a
                 // 60s clip with a 3s crossfade switches at 57s; it also switches if the source
-                // stopped on its own.
-                if (m_activeAudioSource.clip.length - m_activeAudioSource.time <= m_activeAudioClip.fCrossFadeTime || !m_activeAudioSource.isPlaying)
+                // stopped on its own, not while it still waits out its fade-in delay.
+                if (m_activeAudioSource.clip.length - m_activeAudioSource.time <= m_activeAudioClip.fCrossFadeTime || (!m_activeAudioSource.isPlaying && !m_bWaitingForFadeInDelay))
                 {
                     PlayNextClip();
                 }
@@ -219,16 +220,19 @@ namespace ELLEDEX.Audio
                     InactiveAudioSource.volume = 0f;
                     InactiveAudioSource.clip = null;
                 }
-                this.StartCoroutine(ref m_coroFadeOut, coroFadeAudioSource(m_activeAudioSource, false, 0, m_activeAudioClip.fCrossFadeTime, _bNullClipOnFinish: true));
+                this.StartCoroutine(ref m_coroFadeOut, coroFadeAudioSource(m_activeAudioSource, false, 0, m_activeAudioClip.fCrossFadeTime, _bNullClipOnFinish: !m_bPauseAfterFadeOut));
 
-                // When pausing after fade-out, the clip is kept so the next Play resumes it
-                // through StartPlaying.
+                // When pausing after fade-out, the playlist and the clip are kept so the next Play
+                // of the same playlist resumes it through StartPlaying.
                 if (!m_bPauseAfterFadeOut)
                 {
                     m_activeAudioClip = null;
                 }
             }
-            m_playlist = null;
+            if (!m_bPauseAfterFadeOut)
+            {
+                m_playlist = null;
+            }
         }
 
         /// <summary>
@@ -238,10 +242,12 @@ namespace ELLEDEX.Audio
         private IEnumerator coroFadeAudioSource(AudioSource _audioSource, bool _bFadeIn, float _fTargetVolume, float _fDuration, float _fDelay = 0, bool _bNullClipOnFinish = false)
         {
             float fStartVolume = _audioSource.volume;
+            m_bWaitingForFadeInDelay = _fDelay > 0;
             if (_fDelay > 0)
             {
                 // Real-time delay, so a fade-in still starts while time scale is zero.
                 yield return new WaitForSecondsRealtime(_fDelay); 
+                m_bWaitingForFadeInDelay = false;
             }
             float fTime = 0f;
             if(_bFadeIn && !_audioSource.isPlaying)

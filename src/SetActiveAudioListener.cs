@@ -78,9 +78,12 @@ namespace ELLEDEX.Audio
             {
                 return;
             }
+            // The replaced listener is no longer the active one, so disabling or destroying it
+            // later takes nothing over.
             if (s_activeAudioListener != null)
             {
                 s_activeAudioListener.m_audioListener.enabled = false;
+                s_activeAudioListener.m_bIsActiveAudioListener = false;
             }
 
             // The listener being replaced becomes the fallback, even when it is the one now going
@@ -91,6 +94,7 @@ namespace ELLEDEX.Audio
             if(s_activeAudioListener != null)
             {
                 s_activeAudioListener.m_audioListener.enabled = true;
+                s_activeAudioListener.m_bIsActiveAudioListener = true;
             }
         }
     }

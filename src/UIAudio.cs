@@ -21,6 +21,7 @@ namespace ELLEDEX.Audio
         private void Awake()
         {
             s_sfxObjectPool = new LocalUnityObjectPool<AutoRecycleAudioSource>(p_autoRecycleAudioSource, transform);
+            OnDebugValueChanged();
         }
 
         private void OnDebugValueChanged()
