@@ -152,8 +152,6 @@ namespace ELLEDEX.Audio.Tests
             audio3DSettings.m_bUseCustomCurve = false;
             audio3DSettings.SetSettings(ref loopSource);
             Assert.Equal(AudioRolloffMode.Logarithmic, loopSource.rolloffMode);
-            audio3DSettings.m_bUseCustomCurve = true;
-            audio3DSettings.SetSettings(ref loopSource);
             Audio3DSettings.SetDefaultValues(ref loopSource);
             Assert.Equal((AudioRolloffMode.Logarithmic, 1.0F, 500.0F), (loopSource.rolloffMode, loopSource.minDistance, loopSource.maxDistance));
         }

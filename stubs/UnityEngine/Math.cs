@@ -82,25 +82,21 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public float inTangent;
-        public float outTangent;
 
         public Keyframe(float _fTime, float _fValue)
         {
             time = _fTime;
             value = _fValue;
-            inTangent = 0.0F;
-            outTangent = 0.0F;
         }
     }
 
     public class AnimationCurve
     {
-        public Keyframe[] keys;
+        private readonly Keyframe[] m_arKeys;
 
-        public AnimationCurve(params Keyframe[] _keys)
+        public AnimationCurve(params Keyframe[] _arKeys)
         {
-            keys = _keys;
+            m_arKeys = _arKeys;
         }
 
         public static AnimationCurve EaseInOut(float _fTimeStart, float _fValueStart, float _fTimeEnd, float _fValueEnd)
@@ -109,33 +105,29 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Hermite interpolation between the keys, clamped to the first and last key.
+        /// Eases between the keys, whose tangents are flat, and holds the first and last value
+        /// outside them.
         /// </summary>
         public float Evaluate(float _fTime)
         {
-            if (keys.Length == 0)
+            if (m_arKeys.Length == 0)
             {
                 return 0.0F;
             }
-            if (_fTime <= keys[0].time)
+            for (int i = 0; i < m_arKeys.Length; ++i)
             {
-                return keys[0].value;
-            }
-            for (int i = 1; i < keys.Length; ++i)
-            {
-                Keyframe a = keys[i - 1];
-                Keyframe b = keys[i];
-                if (_fTime <= b.time)
+                if (_fTime <= m_arKeys[i].time)
                 {
-                    float fSpan = b.time - a.time;
-                    float t = (_fTime - a.time) / fSpan;
-                    float t2 = t * t;
-                    float t3 = t2 * t;
-                    return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * fSpan * a.outTangent
-                        + (3 * t2 - 2 * t3) * b.value + (t3 - t2) * fSpan * b.inTangent;
+                    if (i == 0)
+                    {
+                        return m_arKeys[0].value;
+                    }
+                    Keyframe a = m_arKeys[i - 1];
+                    float t = (_fTime - a.time) / (m_arKeys[i].time - a.time);
+                    return a.value + (m_arKeys[i].value - a.value) * t * t * (3.0F - 2.0F * t);
                 }
             }
-            return keys[keys.Length - 1].value;
+            return m_arKeys[m_arKeys.Length - 1].value;
         }
     }
 }

@@ -288,7 +288,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return m_parent; }
-            set { SetParent(value); }
         }
 
         public void SetParent(Transform _parent)
