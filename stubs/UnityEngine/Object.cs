@@ -58,11 +58,6 @@ namespace UnityEngine
             return Instantiate(_original, tOriginal.position, tOriginal.rotation, _parent);
         }
 
-        public static T Instantiate<T>(T _original, Vector3 _v3Position, Quaternion _qRotation) where T : Object
-        {
-            return Instantiate(_original, _v3Position, _qRotation, null);
-        }
-
         /// <summary>
         /// Clones the whole game object with its components and children; references to objects
         /// inside the original point at their copies. Awake and OnEnable run once all is copied.
