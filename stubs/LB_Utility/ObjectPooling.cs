@@ -43,7 +43,11 @@ namespace LB_ObjectPooling.Unity
         /// </summary>
         public T Spawn<T>(Vector3 _v3Position, Quaternion _qRotation, Transform _parent) where T : Component
         {
-            Component instance = m_stackRecycled.Count > 0 ? m_stackRecycled.Pop() : Object.Instantiate(m_prefab, _v3Position, _qRotation, _parent);
+            if (m_stackRecycled.Count == 0)
+            {
+                return Object.Instantiate(m_prefab, _v3Position, _qRotation, _parent).GetComponent<T>();
+            }
+            Component instance = m_stackRecycled.Pop();
             instance.transform.position = _v3Position;
             instance.transform.rotation = _qRotation;
             instance.transform.SetParent(_parent);
