@@ -32,13 +32,14 @@ namespace ELLEDEX.Audio
 
         /// <summary>
         /// r_iCurrentClip below zero means nothing has played yet; the intro clip plays once and
-        /// then sets the index to 0.
+        /// then sets the index so that the list goes on with clip 0.
         /// </summary>
         public AudioPlaylist.ClipData GetNextAudioClip(ref int r_iCurrentClip, bool _bShuffle, bool _bLoop)
         {
             if (r_iCurrentClip < 0 && m_introClip.AudioClip != null)
             {
-                r_iCurrentClip = 0;
+                // In order, the index before clip 0 is the last one, since the list wraps.
+                r_iCurrentClip = _bLoop || _bShuffle ? 0 : m_liAudioClips.Count - 1;
                 return m_introClip;
             }
 

@@ -256,7 +256,8 @@ namespace ELLEDEX.Audio
             }
             while (fTime < _fDuration)
             {
-                fTime += Time.deltaTime;
+                // A source that plays while the game is paused fades in real time, as time scale is zero.
+                fTime += _audioSource.ignoreListenerPause ? Time.unscaledDeltaTime : Time.deltaTime;
                 _audioSource.volume = Mathf.Lerp(fStartVolume, _fTargetVolume, m_fadeCurve.Evaluate(fTime / _fDuration));
                 yield return null;
             }

@@ -38,6 +38,11 @@ namespace ELLEDEX.Audio
         private void OnDisable()
         {
             SetInactive();
+            // A disabled listener, the one just replaced included, must not be re-enabled as the fallback.
+            if(s_lastActiveAudioListener == this)
+            {
+                s_lastActiveAudioListener = null;
+            }
         }
 
         private void OnDestroy()
@@ -86,8 +91,8 @@ namespace ELLEDEX.Audio
                 s_activeAudioListener.m_bIsActiveAudioListener = false;
             }
 
-            // The listener being replaced becomes the fallback, even when it is the one now going
-            // inactive.
+            // The listener being replaced becomes the fallback; one going inactive is cleared again
+            // in its OnDisable.
             s_lastActiveAudioListener = s_activeAudioListener;
             s_activeAudioListener = _audioListener;
 

@@ -138,7 +138,10 @@ namespace ELLEDEX.Audio.Tests
             camera.enabled = false;
             Assert.True(firstListener.enabled);
             Assert.False(cameraListener.enabled);
+            scene.m_listener.enabled = false;
+            Assert.False(cameraListener.enabled);
 
+            scene.m_listener.enabled = true;
             camera.enabled = true;
             Object.Destroy(scene.m_listener.gameObject);
             Assert.True(cameraListener.enabled);

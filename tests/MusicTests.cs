@@ -122,15 +122,16 @@ namespace ELLEDEX.Audio.Tests
         {
             using AudioScene scene = Started.Scene();
             AudioSource[] arSources = Play(AudioScene.CreateZoneGroup("Town", scene.m_musicGroup), AudioScene.CreatePlaylist(null, Clip("Day", 5.0F)));
-            AudioPlaylist menuPlaylist = AudioScene.CreatePlaylist(null, Clip("Menu", 5.0F));
+            AudioPlaylist menuPlaylist = AudioScene.CreatePlaylist(null, Clip("Menu", 5.0F, 1.0F, 0.5F));
             StandIn.SetField(menuPlaylist, "m_bPlayWhileGamePaused", true);
-            AudioSource[] arMenuSources = Play(AudioScene.CreateZoneGroup("Menu", scene.m_uiGroup), menuPlaylist)[2..];
 
             AudioScene.Run(0.5F);
             GameStateManager.SetGamePaused(true);
+            AudioSource[] arMenuSources = Play(AudioScene.CreateZoneGroup("Menu", scene.m_uiGroup), menuPlaylist)[2..];
             AudioScene.Run(1.0F);
             Assert.InRange(arSources[0].time, 0.4F, 0.6F);
-            Assert.InRange(arMenuSources[0].time, 1.4F, 1.6F);
+            Assert.InRange(arMenuSources[0].time, 0.9F, 1.1F);
+            Assert.Equal(1.0F, arMenuSources[0].volume);
         }
 
         [Fact]
@@ -143,13 +144,12 @@ namespace ELLEDEX.Audio.Tests
 
             int iClip = -1;
             Assert.Same(intro, withIntro.GetNextAudioClip(ref iClip, false, true));
-            AudioPlaylist.ClipData loopedClip = withIntro.GetNextAudioClip(ref iClip, false, true);
-            Assert.Contains(loopedClip, arClips);
-            Assert.Same(loopedClip, withIntro.GetNextAudioClip(ref iClip, false, true));
+            Assert.Same(arClips[0], withIntro.GetNextAudioClip(ref iClip, false, true));
+            Assert.Same(arClips[0], withIntro.GetNextAudioClip(ref iClip, false, true));
 
             iClip = -1;
-            Assert.Equal(new[] { arClips[0], arClips[1], arClips[2], arClips[0] },
-                new[] { 0, 1, 2, 3 }.Select(_ => withoutIntro.GetNextAudioClip(ref iClip, false, false)));
+            Assert.Equal(new[] { intro, arClips[0], arClips[1], arClips[2], arClips[0] },
+                new[] { 0, 1, 2, 3, 4 }.Select(_ => withIntro.GetNextAudioClip(ref iClip, false, false)));
 
             for (int i = 0; i < 30; ++i)
             {

@@ -8,6 +8,7 @@ namespace UnityEngine
         /// Set by StandIn.StepFrame: deltaTime is the frame's real seconds times timeScale.
         /// </summary>
         public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1.0F;
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
