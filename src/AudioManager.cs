@@ -231,7 +231,7 @@ namespace ELLEDEX.Audio
         /// <summary>
         /// This is e stored as a float, used as the exponent of the slider curve.
         /// </summary>
-        private const float c_fEulerFloat = 2.71828174591064f;
+        private const float c_fEulerFloat = System.MathF.E;
 
         [SerializeField]
         private AudioMixerGroup m_masterMixerGroup;
