@@ -20,7 +20,7 @@ namespace ELLEDEX.Audio
         /// <summary>
         /// Out-of-range indices return null rather than throwing.
         /// </summary>
-        public AudioPlaylist.ClipData GetAudioClip(int _iIndex)
+        public ClipData GetAudioClip(int _iIndex)
         {
             if (_iIndex < 0 || _iIndex >= m_liAudioClips.Count)
             {
@@ -34,7 +34,7 @@ namespace ELLEDEX.Audio
         /// r_iCurrentClip below zero means nothing has played yet; the intro clip plays once and
         /// then sets the index so that the list goes on with clip 0.
         /// </summary>
-        public AudioPlaylist.ClipData GetNextAudioClip(ref int r_iCurrentClip, bool _bShuffle, bool _bLoop)
+        public ClipData GetNextAudioClip(ref int r_iCurrentClip, bool _bShuffle, bool _bLoop)
         {
             if (r_iCurrentClip < 0 && m_introClip.AudioClip != null)
             {
